@@ -1,5 +1,4 @@
 using BrileBex.Core.Entities;
-using BrileBex.Infrastructure.Enums;
 using BrileBex.Infrastructure.EventsArgs;
 using BrileBex.Infrastructure.Logs;
 using BrileBex.Infrastructure.Servicies;

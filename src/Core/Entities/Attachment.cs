@@ -1,0 +1,7 @@
+namespace BrileBex.Core.Entities
+{
+    public class Attachment
+    {
+        public string FileName { get; set; }
+    }
+}

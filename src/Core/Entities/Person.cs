@@ -1,0 +1,7 @@
+namespace BrileBex.Core.Entities
+{
+    public class Person
+    {
+        public string Name { get; set; }
+    }
+}

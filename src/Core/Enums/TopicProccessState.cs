@@ -1,0 +1,9 @@
+namespace BrileBex.Core.Enums
+{
+    public enum TopicProccessState
+    {
+        NotStarted,
+        InProcess,
+        Finished
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace BrileBex.Infrastructure.Converter
+{
+    public class TimeZoneConverter
+    {
+        private static TimeZoneConverter instance;
+
+        public static TimeZoneConverter Instance => instance ?? (instance = new TimeZoneConverter());
+
+        public string GetLocalTimeZone() => throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrileBex.Infrastructure.License
+{
+    public enum LicenseTypeEnum
+    {
+        Trial,
+        Licensed
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace BrileBex.UI.Views.Dialogs
+{
+    public partial class ResetMessageStatusDialog : Window
+    {
+        public ResetMessageStatusDialog()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace BrileBex.UI.Views
+{
+    public partial class LicenseDialog : Window
+    {
+        public LicenseDialog()
+        {
+        }
+    }
+}
