@@ -1,3 +1,5 @@
+using BrileBex.UI.ViewModels;
+using System.ComponentModel;
 using System.Windows;
 
 namespace UI
@@ -6,6 +8,16 @@ namespace UI
     {
         public MainWindow()
         {
+            InitializeComponent();
+            DataContext = new MainViewModel();
+        }
+
+        /// <summary>
+        /// The account, target URL, delays and message states of a run are kept only by this save.
+        /// </summary>
+        private void OnClosing(object sender, CancelEventArgs e)
+        {
+            ((MainViewModel)DataContext).RecentData?.Save();
         }
     }
 }
