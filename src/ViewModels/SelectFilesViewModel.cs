@@ -178,8 +178,7 @@ namespace BrileBex.UI.ViewModels
             this.discussionGroup = discussionGroup;
             this.groupService = groupService;
 
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/PG Offline 4/" +
-                            "Files/" + discussionGroup;
+            string folder = DefaultFolders.Instance.Files + "\\" + discussionGroup;
 
             GetFilesFolders(folder, PathNodes);
         }
@@ -225,7 +224,7 @@ namespace BrileBex.UI.ViewModels
                         continue;
                     }
 
-                    // Assumes DefaultFolders.Instance.Files is the root the tree was read from.
+                    // The tree was read from DefaultFolders.Instance.Files, so that prefix comes off.
                     // For example, "...\Files\grp\docs\a.pdf" becomes "docs\a.pdf", then
                     // "docs/a.pdf", then "docs".
                     string relativePath = pathNode.Path.Replace(Models.DefaultFolders.Instance.Files + "\\" + discussionGroup + "\\", string.Empty);

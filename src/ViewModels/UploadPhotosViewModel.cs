@@ -167,8 +167,7 @@ namespace BrileBex.UI.ViewModels
             this.discussionGroup = discussionGroup;
             this.groupService = groupService;
 
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/PG Offline 4/" +
-                            "Photos/" + discussionGroup;
+            string folder = DefaultFolders.Instance.Photos + "\\" + discussionGroup;
 
             GetPhotoFolders(folder, PathNodes);
         }
