@@ -1,4 +1,5 @@
 using BrileBex.Infrastructure.Servicies;
+using BrileBex.UI.ViewModels;
 using System.Windows;
 
 namespace BrileBex.UI.Views.Dialogs
@@ -7,6 +8,8 @@ namespace BrileBex.UI.Views.Dialogs
     {
         public UploadPhotosDialog(string groupName, GroupIOService groupService)
         {
+            InitializeComponent();
+            DataContext = new UploadPhotosViewModel(groupName, groupService);
         }
     }
 }
