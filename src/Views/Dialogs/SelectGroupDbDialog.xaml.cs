@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using BrileBex.Core.Entities;
 
 namespace BrileBex.UI.Views.Dialogs
@@ -27,6 +28,19 @@ namespace BrileBex.UI.Views.Dialogs
             }
 
             this.DataContext = this;
+        }
+
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            foreach (DiscussionGroup group in e.RemovedItems)
+            {
+                LocalDiscussionGroups.Remove(group);
+            }
+
+            foreach (DiscussionGroup group in e.AddedItems)
+            {
+                LocalDiscussionGroups.Add(group);
+            }
         }
 
         private void OnOkClick(object sender, RoutedEventArgs e)
