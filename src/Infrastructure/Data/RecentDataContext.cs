@@ -1,8 +1,10 @@
 using BrileBex.Core.Entities;
 using BrileBex.UI.ViewModels;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 
 namespace BrileBex.Infrastructure.Data
 {
@@ -11,6 +13,10 @@ namespace BrileBex.Infrastructure.Data
     /// </summary>
     public class RecentDataContext : BaseViewModel
     {
+        private static string DataFolder => Environment.CurrentDirectory + "\\Data";
+
+        private static string DataPath => DataFolder + "\\recentData.json";
+
         private string databasePath;
 
         private string targetGroupUrl;
@@ -77,12 +83,16 @@ namespace BrileBex.Infrastructure.Data
 
         public void Save()
         {
-            throw new NotImplementedException();
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(DataPath, JsonConvert.SerializeObject(this));
         }
 
+        /// <summary>
+        /// Returns what Save wrote, or a new context when there is no file yet.
+        /// </summary>
         public static RecentDataContext Load()
         {
-            throw new NotImplementedException();
+            return File.Exists(DataPath) ? JsonConvert.DeserializeObject<RecentDataContext>(File.ReadAllText(DataPath)) : new RecentDataContext();
         }
     }
 }
