@@ -423,8 +423,8 @@ namespace BrileBex.UI.Models
             Messages.Clear();
             PageNumber = 1;
             SelectedGroup.Messages.Skip(20 * (PageNumber - 1)).Take(20).ToList().ForEach(item => Messages.Add(item));
-            // Example: 45 messages gives 45 / 20 + 1 = 3 pages, with 5 messages on the third.
-            TotalPages = (SelectedGroup.Messages.Count / 20) + 1;
+            // Example: 45 messages gives 44 / 20 + 1 = 3 pages, with 5 messages on the third; 40 give 2.
+            TotalPages = (SelectedGroup.Messages.Count - 1) / 20 + 1;
         }
 
         private void PreviousPage()
@@ -479,9 +479,8 @@ namespace BrileBex.UI.Models
         {
             if (SelectedGroup != null)
             {
-                // Accepts only pages strictly between 1 and TotalPages. The first and last pages
-                // have their own commands.
-                if (GoNumber > 1 && GoNumber < TotalPages)
+                // Accepts any page from 1 to TotalPages.
+                if (GoNumber >= 1 && GoNumber <= TotalPages)
                 {
                     Messages.Clear();
                     SelectedGroup.Messages.Skip(20 * (GoNumber - 1)).Take(20).ToList().ForEach(item => Messages.Add(item));
@@ -507,7 +506,7 @@ namespace BrileBex.UI.Models
                         if (PageNumber < pagenumverTemp + 1)
                         {
                             Messages.Clear();
-                            SelectedGroup.Messages.Skip(20 * (PageNumber)).Take(20).ToList().ForEach(item => Messages.Add(item));
+                            SelectedGroup.Messages.Skip(20 * pagenumverTemp).Take(20).ToList().ForEach(item => Messages.Add(item));
                             PageNumber = pagenumverTemp + 1;
                         }
                     }
