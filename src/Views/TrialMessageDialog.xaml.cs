@@ -6,6 +6,7 @@ namespace BrileBex.UI.Views
     {
         public TrialMessageDialog()
         {
+            InitializeComponent();
         }
     }
 }
