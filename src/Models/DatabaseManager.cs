@@ -302,7 +302,9 @@ namespace BrileBex.UI.Models
         public void Save()
         {
             string[] strings = new string[3] { Attachments, Files, Photos };
-            // The path depends on the current directory, and the Data folder must already exist.
+            // The path depends on the current directory. On a first run the Data folder does not
+            // exist yet.
+            Directory.CreateDirectory(Environment.CurrentDirectory + "\\Data");
             File.WriteAllLines(Environment.CurrentDirectory + "\\Data\\defaultFolders.txt", strings);
         }
 
