@@ -8,6 +8,6 @@ namespace BrileBex.Infrastructure.Converter
 
         public static TimeZoneConverter Instance => instance ?? (instance = new TimeZoneConverter());
 
-        public string GetLocalTimeZone() => throw new NotImplementedException();
+        public string GetLocalTimeZone() => TimeZoneInfo.Local.Id;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace BrileBex.Infrastructure.Converter
 {
@@ -8,6 +9,21 @@ namespace BrileBex.Infrastructure.Converter
 
         public static UtfDebugConverter Instance => instance ?? (instance = new UtfDebugConverter());
 
-        public void ConverterText(ref string text) => throw new NotImplementedException();
+        /// <summary>
+        /// Text whose characters are all Windows-1252 and whose bytes there form valid UTF-8 was
+        /// UTF-8 decoded as Windows-1252 ("cafÃ©"): it is decoded again as UTF-8 ("café").
+        /// Any other text stays as it is.
+        /// </summary>
+        public void ConverterText(ref string text)
+        {
+            try
+            {
+                var singleByte = Encoding.GetEncoding(1252, EncoderFallback.ExceptionFallback, DecoderFallback.ExceptionFallback);
+                text = new UTF8Encoding(false, true).GetString(singleByte.GetBytes(text));
+            }
+            catch (ArgumentException)
+            {
+            }
+        }
     }
 }
