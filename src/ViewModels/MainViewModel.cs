@@ -523,10 +523,11 @@ namespace BrileBex.UI.ViewModels
 
                     Pagination.SwapPageByMessageIndex(i);
 
-                    // The trial and topic checks run before the message count check. Any one of
-                    // them returning true stops the run with this message already Finished.
+                    // The trial and topic checks run before the message count and end time checks.
+                    // Any one of them returning true stops the run with this message already Finished.
                     if (FinishByTopicConditions(topicId, ref numberOfTopicsComleted) ||
                         FinishPostingByMessageConditions(ref numberOfMessageComleted) ||
+                        FinishByTimeCondition() ||
                         RunStateIsStopped())
                     {
                         RunState = RunApplicationState.Stopped;
@@ -575,19 +576,18 @@ namespace BrileBex.UI.ViewModels
         }
 
         /// <summary>
-        /// The counter goes up after the check, so posting stops on the pass after NumberOfMessages
-        /// messages have been posted.
+        /// The counter goes up before the check, so posting stops once NumberOfMessages messages
+        /// have been posted.
         /// </summary>
         private bool FinishPostingByMessageConditions(ref int numberOfMessageComleted)
         {
             if (RecentData.TimeOptions.IsNumberOfMessages)
             {
-                if (RecentData.TimeOptions.NumberOfMessages <= numberOfMessageComleted)
+                if (RecentData.TimeOptions.NumberOfMessages <= ++numberOfMessageComleted)
                 {
                     Logger.Instance.WriteLine("The set number of messages for posting is over");
                     return true;
                 }
-                numberOfMessageComleted++;
             }
             return false;
         }
@@ -601,17 +601,7 @@ namespace BrileBex.UI.ViewModels
             if (!TrialDataCheker.Instance.IsLicensed && Pagination.SelectedGroup.Messages.Where(t => t.TopicId == topicId).Count()
                 == Pagination.SelectedGroup.Messages.Where(t => t.TopicId == topicId).Where(t => t.State == TopicProccessState.Finished).Count())
             {
-                if (RecentData.TimeOptions.IsNumberOfTopics)
-                {
-                    if (RecentData.TimeOptions.NumberOfTopics <= numberOfTopicsComleted)
-                    {
-                        Logger.Instance.WriteLine("The set number of topics for posting is over");
-                        return true;
-                    }
-                    numberOfTopicsComleted++;
-                }
-                // The trial allowance is used up here, before the limit check, so the topic that
-                // reaches the limit is still counted.
+                // The trial allowance is used up first, so the topic that ends the run is charged too.
                 TrialDataCheker.Instance.DecreaseTopicLeft(1);
                 
                 if (TrialDataCheker.Instance.IsLimitsExceeded)
@@ -619,6 +609,15 @@ namespace BrileBex.UI.ViewModels
                     IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded; ;
                     Logger.Instance.WriteLine("Trial has expired.");
                     return true;
+                }
+
+                if (RecentData.TimeOptions.IsNumberOfTopics)
+                {
+                    if (RecentData.TimeOptions.NumberOfTopics <= ++numberOfTopicsComleted)
+                    {
+                        Logger.Instance.WriteLine("The set number of topics for posting is over");
+                        return true;
+                    }
                 }
             }
             return false;
@@ -660,36 +659,6 @@ namespace BrileBex.UI.ViewModels
 
                         j++;
                         int msgNumber = Pagination.SelectedGroup.Messages[i - 1].Number + j;
-                        bool isPosted = groupService.PostDeleteMessage("Deleted Message", $"Message number {msgNumber} is not available in Yahoo groups.", msgNumber);
-
-                        if (isPosted)
-                        {
-                            Logger.Instance.WriteLine($"Placeholder posted for deleted message#{msgNumber}");
-                        }
-                        else
-                        {
-                            Logger.Instance.WriteLine($"Placeholder fail posted for deleted message#{msgNumber}");
-                            RunState = RunApplicationState.Stopped;
-                            return;
-                        }
-                    }
-                }
-
-                // Index 0 has no previous message, so the gap after it, up to message 1, is filled
-                // here instead. That gap is filled before message 0 itself is posted.
-                if (i == 0 && Pagination.SelectedGroup.Messages.Count > 1)
-                {
-                    int j = 0;
-                    while (Pagination.SelectedGroup.Messages[i + 1].Number - (Pagination.SelectedGroup.Messages[i].Number + j) > 1)
-                    {
-                        if (RunState == RunApplicationState.Stopped)
-                        {
-                            RunState = RunApplicationState.Stopped;
-                            return;
-                        }
-
-                        j++;
-                        int msgNumber = Pagination.SelectedGroup.Messages[i].Number + j;
                         bool isPosted = groupService.PostDeleteMessage("Deleted Message", $"Message number {msgNumber} is not available in Yahoo groups.", msgNumber);
 
                         if (isPosted)
