@@ -226,10 +226,10 @@ namespace BrileBex.UI.ViewModels
 
                     // The tree was read from DefaultFolders.Instance.Files, so that prefix comes off.
                     // For example, "...\Files\grp\docs\a.pdf" becomes "docs\a.pdf", then
-                    // "docs/a.pdf", then "docs".
+                    // "docs/a.pdf", then "docs"; a file at the top, "a.pdf", gets the empty path.
                     string relativePath = pathNode.Path.Replace(Models.DefaultFolders.Instance.Files + "\\" + discussionGroup + "\\", string.Empty);
                     while (relativePath.Contains("\\")) relativePath = relativePath.Replace("\\", "/");
-                    relativePath = relativePath.Replace("/" + pathNode.Name, string.Empty);
+                    relativePath = relativePath == pathNode.Name ? string.Empty : relativePath.Replace("/" + pathNode.Name, string.Empty);
 
                     groupService.UploadFile(pathNode.Path, relativePath);
                     // Spaces requests 1000–2999 ms apart; the upper bound of Next is exclusive.
@@ -245,7 +245,7 @@ namespace BrileBex.UI.ViewModels
                 {
                     string relativePath = pathNode.Path.Replace(Models.DefaultFolders.Instance.Files + "\\" + discussionGroup + "\\", string.Empty);
                     while (relativePath.Contains("\\")) relativePath = relativePath.Replace("\\", "/");
-                    relativePath = relativePath.Replace("/" + pathNode.Name, string.Empty);
+                    relativePath = relativePath == pathNode.Name ? string.Empty : relativePath.Replace("/" + pathNode.Name, string.Empty);
 
                     groupService.CreateFileFolder(pathNode.Name, relativePath);
 
