@@ -14,117 +14,120 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
-public class UploadViewModelTests : IDisposable
+namespace UI.Tests
 {
-    private readonly GroupsIoServer.GroupsIoServer server = new GroupsIoServer.GroupsIoServer(0, "me@x.org", "secret", "grp");
-    private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-    public UploadViewModelTests()
+    public class UploadViewModelTests : IDisposable
     {
-        server.Start();
-        DefaultFolders.Instance.Files = DefaultFolders.Instance.Photos = root;
-        SetTrial("50\n20\n20");
-    }
+        private readonly GroupsIoServer.GroupsIoServer server = new GroupsIoServer.GroupsIoServer(0, "me@x.org", "secret", "grp");
+        private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
-    public void Dispose()
-    {
-        server.Stop();
-        SetTrial("50\n20\n20");
-        Directory.Delete(root, true);
-    }
-
-    private static void SetTrial(string allowances)
-    {
-        Directory.CreateDirectory(Environment.CurrentDirectory + "\\Data");
-        File.WriteAllText(Environment.CurrentDirectory + "\\Data\\trial.txt", allowances);
-        TrialDataCheker.Instance.Load();
-    }
-
-    // Files under the group's folder, then the service as the program makes it.
-    private GroupIOService Setup(params string[] files)
-    {
-        foreach (var file in files)
+        public UploadViewModelTests()
         {
-            string path = Path.Combine(root, "grp", file);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, "is " + file);
+            server.Start();
+            DefaultFolders.Instance.Files = DefaultFolders.Instance.Photos = root;
+            SetTrial("50\n20\n20");
         }
-        var service = Validations.Instance.GroupServiceIsNullOrChanged(null,
-            new RecentDataContext { TargetGroupUrl = server.Url + "g/grp", TimeOptions = new TimeOptions { RequestDelay = 0 } });
-        Assert.True(service.Auth(TimeZoneConverter.Instance.GetLocalTimeZone(), "me@x.org", "secret"));
-        return service;
-    }
 
-    private static void Tick(IEnumerable<PathNode> nodes, string except = null)
-    {
-        foreach (var node in nodes)
+        public void Dispose()
         {
-            node.IsUpload = node.Name != except;
-            Tick(node.PathNodes, except);
+            server.Stop();
+            SetTrial("50\n20\n20");
+            Directory.Delete(root, true);
         }
-    }
 
-    private static void Run(RelayCommand upload, Func<bool> done)
-    {
-        upload.Execute(null);
-        Assert.True(SpinWait.SpinUntil(done, 30000));
-    }
+        private static void SetTrial(string allowances)
+        {
+            Directory.CreateDirectory(Environment.CurrentDirectory + "\\Data");
+            File.WriteAllText(Environment.CurrentDirectory + "\\Data\\trial.txt", allowances);
+            TrialDataCheker.Instance.Load();
+        }
 
-    private List<string> Sent() =>
-        server.Groups["grp"].Files.Select(f => f.Name + ": " + Encoding.UTF8.GetString(f.Bytes)).OrderBy(s => s).ToList();
+        // Files under the group's folder, then the service as the program makes it.
+        private GroupIOService Setup(params string[] files)
+        {
+            foreach (var file in files)
+            {
+                string path = Path.Combine(root, "grp", file);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "is " + file);
+            }
+            var service = Validations.Instance.GroupServiceIsNullOrChanged(null,
+                new RecentDataContext { TargetGroupUrl = server.Url + "g/grp", TimeOptions = new TimeOptions { RequestDelay = 0 } });
+            Assert.True(service.Auth(TimeZoneConverter.Instance.GetLocalTimeZone(), "me@x.org", "secret"));
+            return service;
+        }
 
-    [Fact]
-    public void TickedFilesArriveAndUntickedOneIsNotSent()
-    {
-        var model = new SelectFilesViewModel("grp", Setup("a.txt", Path.Combine("docs", "b.pdf"), Path.Combine("docs", "c.txt")));
-        Tick(model.PathNodes, "c.txt");
-        Run(model.UploadFilesCommand, () => model.IsCompleted);
+        private static void Tick(IEnumerable<PathNode> nodes, string except = null)
+        {
+            foreach (var node in nodes)
+            {
+                node.IsUpload = node.Name != except;
+                Tick(node.PathNodes, except);
+            }
+        }
 
-        Assert.Equal(new[] { "a.txt: is a.txt", "b.pdf: is " + Path.Combine("docs", "b.pdf") }, Sent());
-        Assert.Single(server.Groups["grp"].Folders);
-    }
+        private static void Run(RelayCommand upload, Func<bool> done)
+        {
+            upload.Execute(null);
+            Assert.True(SpinWait.SpinUntil(done, 30000));
+        }
 
-    [Fact]
-    public void FileOfUnknownKindIsSkippedAndReported()
-    {
-        var reports = new Func<string[]>(() => Directory.GetFiles(Environment.CurrentDirectory, "report_skip_files_*.txt"));
-        reports().ToList().ForEach(File.Delete);
-        var model = new SelectFilesViewModel("grp", Setup("x.xyz"));
-        Tick(model.PathNodes);
-        Run(model.UploadFilesCommand, () => model.IsSkiped);
+        private List<string> Sent() =>
+            server.Groups["grp"].Files.Select(f => f.Name + ": " + Encoding.UTF8.GetString(f.Bytes)).OrderBy(s => s).ToList();
 
-        Assert.Empty(server.Groups["grp"].Files);
-        string report = Assert.Single(reports());
-        Assert.EndsWith("x.xyz", Assert.Single(model.SkipFiles));
-        Assert.Equal(model.SkipFiles, File.ReadAllLines(report));
-        File.Delete(report);
-    }
+        [Fact]
+        public void TickedFilesArriveAndUntickedOneIsNotSent()
+        {
+            var model = new SelectFilesViewModel("grp", Setup("a.txt", Path.Combine("docs", "b.pdf"), Path.Combine("docs", "c.txt")));
+            Tick(model.PathNodes, "c.txt");
+            Run(model.UploadFilesCommand, () => model.IsCompleted);
 
-    [Fact]
-    public void PhotosGoIntoAlbumsNamedAfterTheirFolders()
-    {
-        var model = new UploadPhotosViewModel("grp", Setup("a.jpg", Path.Combine("trip", "b.png")));
-        Tick(model.PathNodes);
-        Run(model.UploadFilesCommand, () => model.IsCompleted);
+            Assert.Equal(new[] { "a.txt: is a.txt", "b.pdf: is " + Path.Combine("docs", "b.pdf") }, Sent());
+            Assert.Single(server.Groups["grp"].Folders);
+        }
 
-        var albums = server.Groups["grp"].Albums;
-        Assert.Equal("a.jpg", Assert.Single(albums["grp"]).Name);
-        Assert.Equal("b.png", Assert.Single(albums["trip"]).Name);
-    }
+        [Fact]
+        public void FileOfUnknownKindIsSkippedAndReported()
+        {
+            var reports = new Func<string[]>(() => Directory.GetFiles(Environment.CurrentDirectory, "report_skip_files_*.txt"));
+            reports().ToList().ForEach(File.Delete);
+            var model = new SelectFilesViewModel("grp", Setup("x.xyz"));
+            Tick(model.PathNodes);
+            Run(model.UploadFilesCommand, () => model.IsSkiped);
 
-    [Fact]
-    public void OnceTrialAllowanceIsUsedUpTheRestAreNotSent()
-    {
-        SetTrial("50\n1\n1");
-        var service = Setup("a.jpg", "b.jpg");
-        var files = new SelectFilesViewModel("grp", service);
-        var photos = new UploadPhotosViewModel("grp", service);
-        Tick(files.PathNodes);
-        Tick(photos.PathNodes);
-        Run(files.UploadFilesCommand, () => files.IsCompleted);
-        Run(photos.UploadFilesCommand, () => photos.IsCompleted);
+            Assert.Empty(server.Groups["grp"].Files);
+            string report = Assert.Single(reports());
+            Assert.EndsWith("x.xyz", Assert.Single(model.SkipFiles));
+            Assert.Equal(model.SkipFiles, File.ReadAllLines(report));
+            File.Delete(report);
+        }
 
-        Assert.Single(server.Groups["grp"].Files);
-        Assert.Single(server.Groups["grp"].Albums["grp"]);
+        [Fact]
+        public void PhotosGoIntoAlbumsNamedAfterTheirFolders()
+        {
+            var model = new UploadPhotosViewModel("grp", Setup("a.jpg", Path.Combine("trip", "b.png")));
+            Tick(model.PathNodes);
+            Run(model.UploadFilesCommand, () => model.IsCompleted);
+
+            var albums = server.Groups["grp"].Albums;
+            Assert.Equal("a.jpg", Assert.Single(albums["grp"]).Name);
+            Assert.Equal("b.png", Assert.Single(albums["trip"]).Name);
+        }
+
+        [Fact]
+        public void OnceTrialAllowanceIsUsedUpTheRestAreNotSent()
+        {
+            SetTrial("50\n1\n1");
+            var service = Setup("a.jpg", "b.jpg");
+            var files = new SelectFilesViewModel("grp", service);
+            var photos = new UploadPhotosViewModel("grp", service);
+            Tick(files.PathNodes);
+            Tick(photos.PathNodes);
+            Run(files.UploadFilesCommand, () => files.IsCompleted);
+            Run(photos.UploadFilesCommand, () => photos.IsCompleted);
+
+            Assert.Single(server.Groups["grp"].Files);
+            Assert.Single(server.Groups["grp"].Albums["grp"]);
+        }
     }
 }
