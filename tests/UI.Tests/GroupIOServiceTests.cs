@@ -14,14 +14,14 @@ namespace UI.Tests
 {
     public class GroupIOServiceTests : IDisposable
     {
-        private readonly GroupsIoServer.GroupsIoServer server = new GroupsIoServer.GroupsIoServer(0, "me@x.org", "secret", "grp");
+        private readonly GroupsIoServer.GroupsIoServer server = new GroupsIoServer.GroupsIoServer(0, "me@x.org", "secret", "grp", "other");
 
         public GroupIOServiceTests() => server.Start();
 
         public void Dispose() => server.Stop();
 
         // The service as the program makes it, from the target group URL and the request delay.
-        private GroupIOService NewService(string group = "grp") => Validations.Instance.GroupServiceIsNullOrChanged(null,
+        private GroupIOService NewService(string group = "grp", GroupIOService current = null) => Validations.Instance.GroupServiceIsNullOrChanged(current,
             new RecentDataContext { TargetGroupUrl = server.Url + "g/" + group, TimeOptions = new TimeOptions { RequestDelay = 0 } });
 
         private GroupIOService Service(string group = "grp")
@@ -40,6 +40,16 @@ namespace UI.Tests
             Assert.True(service.Auth("UTC", "me@x.org", "secret"));
             Assert.True(service.PostNewMessage("Hi", "b", 1, "Ann", "1/1/2001 1:00:00", new List<string>()));
             Assert.Single(server.Groups["grp"].Topics);
+        }
+
+        [Fact]
+        public void LoginHoldsForTheNextGroupTheProgramTurnsTo()
+        {
+            var first = Service();
+            var second = NewService("other", first);
+            Assert.NotSame(first, second);
+            Assert.True(second.PostNewMessage("Hi", "b", 1, "Ann", "1/1/2001 1:00:00", new List<string>()));
+            Assert.Single(server.Groups["other"].Topics);
         }
 
         [Fact]

@@ -14,12 +14,13 @@ namespace BrileBex.Infrastructure.Servicies
 {
     /// <summary>
     /// The client of one groups.io group. The host and the group's name come from the group URL
-    /// (https://groups.io/g/NAME); the session cookie of Auth is sent with every later call.
+    /// (https://groups.io/g/NAME); the session cookie of Auth is sent with every later call of
+    /// every service, since the login is the account's on the host and not one group's.
     /// Each call waits RequestDelay first, and a failed call gives false, 0 or an empty list.
     /// </summary>
     public class GroupIOService
     {
-        private readonly CookieContainer cookies = new CookieContainer();
+        private static readonly CookieContainer cookies = new CookieContainer();
         private readonly string host;
         private readonly string group;
         private readonly int requestDelay;
