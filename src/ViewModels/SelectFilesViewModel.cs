@@ -116,7 +116,8 @@ namespace BrileBex.UI.ViewModels
         }
         /// <summary>
         /// ToList is only there to get List.ForEach. The nodes are shared, so the flags change on
-        /// PathNodes itself. Only top-level nodes are touched here.
+        /// PathNodes itself. Only top-level nodes are touched here; a folder's node passes the flag
+        /// on to what it holds.
         /// </summary>
         private void SelectAll()
         {

@@ -5,7 +5,6 @@ using BrileBex.Infrastructure.Servicies;
 using BrileBex.UI.Models;
 using BrileBex.UI.Utilities;
 using BrileBex.UI.ViewModels;
-using SQLite2XML.Core.Entities;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,15 +56,6 @@ namespace UI.Tests
             return service;
         }
 
-        private static void Tick(IEnumerable<PathNode> nodes, string except = null)
-        {
-            foreach (var node in nodes)
-            {
-                node.IsUpload = node.Name != except;
-                Tick(node.PathNodes, except);
-            }
-        }
-
         private static void Run(RelayCommand upload, Func<bool> done)
         {
             upload.Execute(null);
@@ -79,7 +69,8 @@ namespace UI.Tests
         public void TickedFilesArriveAndUntickedOneIsNotSent()
         {
             var model = new SelectFilesViewModel("grp", Setup("a.txt", Path.Combine("docs", "b.pdf"), Path.Combine("docs", "c.txt")));
-            Tick(model.PathNodes, "c.txt");
+            model.SelectAllCommand.Execute(null);
+            model.PathNodes.Single(n => n.IsFolder).PathNodes.Single(n => n.Name == "c.txt").IsUpload = false;
             Run(model.UploadFilesCommand, () => model.IsCompleted);
 
             Assert.Equal(new[] { "a.txt: is a.txt", "b.pdf: is " + Path.Combine("docs", "b.pdf") }, Sent());
@@ -92,7 +83,7 @@ namespace UI.Tests
             var reports = new Func<string[]>(() => Directory.GetFiles(Environment.CurrentDirectory, "report_skip_files_*.txt"));
             reports().ToList().ForEach(File.Delete);
             var model = new SelectFilesViewModel("grp", Setup("x.xyz"));
-            Tick(model.PathNodes);
+            model.SelectAllCommand.Execute(null);
             Run(model.UploadFilesCommand, () => model.IsSkiped);
 
             Assert.Empty(server.Groups["grp"].Files);
@@ -106,7 +97,7 @@ namespace UI.Tests
         public void PhotosGoIntoAlbumsNamedAfterTheirFolders()
         {
             var model = new UploadPhotosViewModel("grp", Setup("a.jpg", Path.Combine("trip", "b.png")));
-            Tick(model.PathNodes);
+            model.SelectAllCommand.Execute(null);
             Run(model.UploadFilesCommand, () => model.IsCompleted);
 
             var albums = server.Groups["grp"].Albums;
@@ -121,8 +112,8 @@ namespace UI.Tests
             var service = Setup("a.jpg", "b.jpg");
             var files = new SelectFilesViewModel("grp", service);
             var photos = new UploadPhotosViewModel("grp", service);
-            Tick(files.PathNodes);
-            Tick(photos.PathNodes);
+            files.SelectAllCommand.Execute(null);
+            photos.SelectAllCommand.Execute(null);
             Run(files.UploadFilesCommand, () => files.IsCompleted);
             Run(photos.UploadFilesCommand, () => photos.IsCompleted);
 

@@ -22,6 +22,7 @@ namespace SQLite2XML.Core.Entities
             {
                 isUpload = value;
                 OnPropertyChanged("IsUpload");
+                foreach (var node in PathNodes) node.IsUpload = value;
             }
         }
     }
