@@ -441,12 +441,14 @@ namespace BrileBex.UI.ViewModels
             // come first, so an interrupted message is posted again before new ones.
             while (RunState == RunApplicationState.Running && (!MessagesInProcessIsNotExist || !MessagesNotStartedIsNotExist()))
             {
-                // The for loop below walks from this index to the end of the list, including
+                // The for loop below walks from this index to the end of the list and passes over
                 // messages already Finished. The outer loop only repeats after a full pass.
                 int firstInProcessMessageIndex = MessagesInProcessIsNotExist ? GetFirstIndexOfNotStartedMessage() : GetFirstIndexOfInProcessMessage();
 
                 for (int i = firstInProcessMessageIndex; i < Pagination.SelectedGroup.Messages.Count; i++)
                 {
+                    if (Pagination.SelectedGroup.Messages[i].State == TopicProccessState.Finished) continue;
+
                     CreateEmptyMessages(i);
 
                     SetCurrentMessageStateToInProcess(i);
