@@ -450,6 +450,8 @@ namespace BrileBex.UI.ViewModels
                     if (Pagination.SelectedGroup.Messages[i].State == TopicProccessState.Finished) continue;
 
                     CreateEmptyMessages(i);
+                    // A failed placeholder or a Stop leaves the gap open, so this message waits.
+                    if (RunStateIsStopped()) return;
 
                     SetCurrentMessageStateToInProcess(i);
 
