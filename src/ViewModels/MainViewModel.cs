@@ -729,8 +729,8 @@ namespace BrileBex.UI.ViewModels
             // message's raw content bytes.
             currentEncoding = SetEncoding(groupMessage, currentEncoding);
             subject = groupMessage.Subject;
-            // The date is sent as day/month/year text, with the month and hour not padded.
-            date = groupMessage.Date.ToString("dd/M/yyyy h:mm:ss");
+            // The date is sent as day/month/year text with a 24-hour time, the month and hour not padded.
+            date = groupMessage.Date.ToString("dd/M/yyyy H:mm:ss");
             body = DatabaseManager.Instance.dbService.GetContentByMesssage(groupMessage, currentEncoding);
             numberMessage = groupMessage.Number;
             person = DatabaseManager.Instance.dbService.GetPersonByMessage(groupMessage.PersonId).Name;
