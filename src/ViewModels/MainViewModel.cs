@@ -132,6 +132,7 @@ namespace BrileBex.UI.ViewModels
         private bool isLoading = true;
         private bool isSetTimeOptions = false;
         private bool isRandomDelayEnable = false;
+        private int postingRun;
 
         public MainViewModel()
         {
@@ -432,7 +433,11 @@ namespace BrileBex.UI.ViewModels
 
         private void ProcessMessages()
         {
-            new Thread(() => CustomTimer()).Start();
+            // Each run has its own number, so a run that a Stop left asleep, and its timers, end
+            // once a new run starts.
+            int run = ++postingRun;
+            isRandomDelayEnable = false;
+            new Thread(() => CustomTimer(run)).Start();
             int numberOfMessageComleted = 0;
             int numberOfTopicsComleted = 0;
             Encoding currentEncoding = null;
@@ -479,6 +484,7 @@ namespace BrileBex.UI.ViewModels
                                 Logger.Instance.WriteLine($"Message#{numberMessage} failed to post to groups.io!");
                                 Logger.Instance.WriteLine("A pause before the next attempt...");
                                 Thread.Sleep(delayMinutes);
+                                if (run != postingRun) return;
                             }
 
                             if (string.IsNullOrEmpty(lastSubject))
@@ -517,13 +523,14 @@ namespace BrileBex.UI.ViewModels
                     // Order matters here: first the long random pause, then the per-message delay,
                     // and only then is Pause checked. A pause request therefore takes effect only
                     // after both sleeps.
-                    RandomPause();
+                    RandomPause(run);
 
                     // MessageDelay Min and Max are in seconds. Random.Next excludes its upper
                     // bound and throws if Max is less than Min.
                     Thread.Sleep(new Random().Next((int)RecentData.TimeOptions.MessageDelay.Min * 1000, (int)RecentData.TimeOptions.MessageDelay.Max * 1000));
 
                     Pause();
+                    if (run != postingRun) return;
 
                     Pagination.SwapPageByMessageIndex(i);
 
@@ -704,7 +711,7 @@ namespace BrileBex.UI.ViewModels
         /// and TimeDelay.Max as a percentage spread around it. Example: Min 10 and Max 20 give lol
         /// = 2, so the pause is drawn from 8 to 12 minutes.
         /// </summary>
-        private void RandomPause()
+        private void RandomPause(int run)
         {
             if (isRandomDelayEnable)
             {
@@ -719,7 +726,7 @@ namespace BrileBex.UI.ViewModels
                 // The flag is cleared and a new timer thread is started, so the long pause repeats
                 // every PauseBwntDelay minutes of posting and never fires twice in a row.
                 isRandomDelayEnable = false;
-                new Thread(() => CustomTimer()).Start();
+                new Thread(() => CustomTimer(run)).Start();
             }
         }
 
@@ -798,12 +805,12 @@ namespace BrileBex.UI.ViewModels
 
         /// <summary>
         /// Runs on its own thread. After PauseBwntDelay minutes it arms the next long pause in
-        /// RandomPause. Nothing cancels it, so a timer from an earlier run can still set the flag.
+        /// RandomPause, unless a newer run has started since.
         /// </summary>
-        private void CustomTimer()
+        private void CustomTimer(int run)
         {
             Thread.Sleep(RecentData.TimeOptions.PauseBwntDelay * 60 * 1000);
-            isRandomDelayEnable = true;
+            if (run == postingRun) isRandomDelayEnable = true;
         }
 
         private bool GetIsConfirmed(string message, string header)
