@@ -185,15 +185,14 @@ namespace BrileBex.UI.ViewModels
         }
 
         /// <summary>
-        /// Descends into every folder whether or not the folder itself is ticked, but counts only
-        /// ticked files.
+        /// Descends, as Upload does, only into ticked folders, and counts only ticked files.
         /// </summary>
         private void GetTotalCount(ObservableCollection<PathNode> pathNodes)
         {
             foreach(var pathNode in pathNodes)
             {
                 if (pathNode.IsUpload && !pathNode.IsFolder) UploadFilesProgress.Maximum++;
-                if(pathNode.IsFolder)
+                if(pathNode.IsUpload && pathNode.IsFolder)
                 GetTotalCount(pathNode.PathNodes);
             }
         }

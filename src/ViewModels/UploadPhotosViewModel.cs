@@ -173,14 +173,14 @@ namespace BrileBex.UI.ViewModels
         }
 
         /// <summary>
-        /// Descends into every folder, ticked or not, but counts only ticked photos.
+        /// Descends, as Upload does, only into ticked folders, and counts only ticked photos.
         /// </summary>
         private void GetTotalCount(ObservableCollection<PathNode> pathNodes)
         {
             foreach (var pathNode in pathNodes)
             {
                 if (pathNode.IsUpload && !pathNode.IsFolder) UploadFilesProgress.Maximum++;
-                if(pathNode.IsFolder)
+                if(pathNode.IsUpload && pathNode.IsFolder)
                 GetTotalCount(pathNode.PathNodes);
             }
         }
