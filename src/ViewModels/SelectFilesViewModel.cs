@@ -164,7 +164,7 @@ namespace BrileBex.UI.ViewModels
                 {
                     // The name is relative, so the report lands in the process's current
                     // directory. It is written only when at least one file was skipped.
-                    File.WriteAllLines("report_skip_files_" + DateTime.Now.ToString("dd_MMM_yyyY") + ".txt",SkipFiles);
+                    File.WriteAllLines("report_skip_files_" + DateTime.Now.ToString("dd_MMM_yyyy") + ".txt",SkipFiles);
                     IsSkiped = true;
                 }
             });

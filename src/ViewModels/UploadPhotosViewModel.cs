@@ -153,7 +153,7 @@ namespace BrileBex.UI.ViewModels
                 {
                     // The name is relative, so the report lands in the process's current
                     // directory. It is written only when something was skipped.
-                    File.WriteAllLines("report_skip_photos_" + DateTime.Now.ToString("dd_MMM_yyyY") + ".txt", SkipFiles);
+                    File.WriteAllLines("report_skip_photos_" + DateTime.Now.ToString("dd_MMM_yyyy") + ".txt", SkipFiles);
                     IsSkiped = true;
                 }
             });
