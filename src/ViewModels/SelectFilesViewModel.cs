@@ -145,6 +145,7 @@ namespace BrileBex.UI.ViewModels
                     return;
                 }
                 RunState = RunApplicationState.Start;
+                SkipFiles.Clear();
                 // Maximum starts at 1, gains one per ticked file, then drops by one. For example,
                 // three ticked files give 1 + 3 - 1 = 3.
                 UploadFilesProgress.Value = 0;

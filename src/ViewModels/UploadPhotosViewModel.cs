@@ -132,6 +132,7 @@ namespace BrileBex.UI.ViewModels
                     return;
                 }
                 RunState = RunApplicationState.Start;
+                SkipFiles.Clear();
                 // Maximum starts at 1, gains one per ticked photo, then drops by one. For example,
                 // five ticked photos give 1 + 5 - 1 = 5.
                 UploadFilesProgress.Value = 0;
