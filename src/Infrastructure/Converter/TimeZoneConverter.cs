@@ -1,13 +1,10 @@
+using BrileBex.Infrastructure.Utilities;
 using System;
 
 namespace BrileBex.Infrastructure.Converter
 {
-    public class TimeZoneConverter
+    public class TimeZoneConverter : Singleton<TimeZoneConverter>
     {
-        private static TimeZoneConverter instance;
-
-        public static TimeZoneConverter Instance => instance ?? (instance = new TimeZoneConverter());
-
         public string GetLocalTimeZone() => TimeZoneInfo.Local.Id;
     }
 }

@@ -1,14 +1,11 @@
+using BrileBex.Infrastructure.Utilities;
 using System;
 using System.Text;
 
 namespace BrileBex.Infrastructure.Converter
 {
-    public class UtfDebugConverter
+    public class UtfDebugConverter : Singleton<UtfDebugConverter>
     {
-        private static UtfDebugConverter instance;
-
-        public static UtfDebugConverter Instance => instance ?? (instance = new UtfDebugConverter());
-
         /// <summary>
         /// Text whose characters are all Windows-1252 and whose bytes there form valid UTF-8 was
         /// UTF-8 decoded as Windows-1252 ("cafÃ©"): it is decoded again as UTF-8 ("café").
