@@ -21,12 +21,12 @@ namespace UI.Tests
         public void Dispose() => server.Stop();
 
         // The service as the program makes it, from the target group URL and the request delay.
-        private GroupIOService NewService(string group = "grp", GroupIOService current = null) => Validations.Instance.GroupServiceIsNullOrChanged(current,
+        internal static GroupIOService NewService(GroupsIoServer.GroupsIoServer server, string group = "grp", GroupIOService current = null) => Validations.Instance.GroupServiceIsNullOrChanged(current,
             new RecentDataContext { TargetGroupUrl = server.Url + "g/" + group, TimeOptions = new TimeOptions { RequestDelay = 0 } });
 
-        private GroupIOService Service(string group = "grp")
+        internal static GroupIOService Service(GroupsIoServer.GroupsIoServer server, string group = "grp")
         {
-            var service = NewService(group);
+            var service = NewService(server, group);
             Assert.True(service.Auth(TimeZoneConverter.Instance.GetLocalTimeZone(), "me@x.org", "secret"));
             return service;
         }
@@ -34,7 +34,7 @@ namespace UI.Tests
         [Fact]
         public void LoginIsRefusedForWrongPasswordAndCallsWithoutSessionFail()
         {
-            var service = NewService();
+            var service = NewService(server);
             Assert.False(service.Auth("UTC", "me@x.org", "wrong"));
             Assert.False(service.PostNewMessage("Hi", "b", 1, "Ann", "1/1/2001 1:00:00", new List<string>()));
             Assert.True(service.Auth("UTC", "me@x.org", "secret"));
@@ -45,8 +45,8 @@ namespace UI.Tests
         [Fact]
         public void LoginHoldsForTheNextGroupTheProgramTurnsTo()
         {
-            var first = Service();
-            var second = NewService("other", first);
+            var first = Service(server);
+            var second = NewService(server, "other", first);
             Assert.NotSame(first, second);
             Assert.True(second.PostNewMessage("Hi", "b", 1, "Ann", "1/1/2001 1:00:00", new List<string>()));
             Assert.Single(server.Groups["other"].Topics);
@@ -55,9 +55,9 @@ namespace UI.Tests
         [Fact]
         public void GroupThatIsNotThereIsReported()
         {
-            Assert.True(Service("nogroup").IsNotGroupExist());
-            Assert.False(Service().IsNotGroupExist());
-            Assert.False(Service("nogroup").PostDeleteMessage("Deleted Message", "gone", 3));
+            Assert.True(Service(server, "nogroup").IsNotGroupExist());
+            Assert.False(Service(server).IsNotGroupExist());
+            Assert.False(Service(server, "nogroup").PostDeleteMessage("Deleted Message", "gone", 3));
         }
 
         [Fact]
@@ -68,7 +68,7 @@ namespace UI.Tests
             string text = Path.Combine(dir, "notes.txt"), photo = Path.Combine(dir, "façade.JPG");
             File.WriteAllText(text, "hello");
             File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0, 13, 10, 45, 45 });
-            var service = Service();
+            var service = Service(server);
 
             Assert.True(service.PostNewMessage("Hello", "first", 1, "Ann", "2/3/2001 4:05:06", new List<string> { text, Path.Combine(dir, "missing.txt") }));
             Assert.True(service.PostNewMessage("Other", "second", 2, "Bob", "2/3/2001 5:00:00", new List<string>()));
@@ -93,7 +93,7 @@ namespace UI.Tests
         [Fact]
         public void PlaceholderIsANewTopicUnderItsNumber()
         {
-            Assert.True(Service().PostDeleteMessage("Deleted Message", "Message number 7 is not available.", 7));
+            Assert.True(Service(server).PostDeleteMessage("Deleted Message", "Message number 7 is not available.", 7));
             var message = Assert.Single(Assert.Single(server.Groups["grp"].Topics).Messages);
             Assert.Equal(new object[] { "Deleted Message", "Message number 7 is not available.", 7 }, new object[] { message.Subject, message.Body, message.Number });
         }
@@ -101,7 +101,7 @@ namespace UI.Tests
         [Fact]
         public void CountAndDeletingAllMessages()
         {
-            var service = Service();
+            var service = Service(server);
             service.PostNewMessage("A", "a", 1, "Ann", "1/1/2001 1:00:00", new List<string>());
             service.PostReplyMessage("Re: A", "b", 2, "Bob", "1/1/2001 2:00:00", "A", new List<string>());
             service.PostDeleteMessage("Deleted Message", "c", 3);

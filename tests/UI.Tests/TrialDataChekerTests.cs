@@ -11,7 +11,7 @@ namespace UI.Tests
     {
         private static readonly string DataFolder = Environment.CurrentDirectory + "\\Data";
 
-        private static TrialDataCheker LoadTrial(string allowances)
+        internal static TrialDataCheker LoadTrial(string allowances)
         {
             Directory.CreateDirectory(DataFolder);
             File.Delete(new CustomCryptoLicense().LicenseFilePath);

@@ -1,9 +1,5 @@
-using BrileBex.Infrastructure.Converter;
-using BrileBex.Infrastructure.Data;
-using BrileBex.Infrastructure.License;
 using BrileBex.Infrastructure.Servicies;
 using BrileBex.UI.Models;
-using BrileBex.UI.Utilities;
 using BrileBex.UI.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -24,21 +20,14 @@ namespace UI.Tests
         {
             server.Start();
             DefaultFolders.Instance.Files = DefaultFolders.Instance.Photos = root;
-            SetTrial("50\n20\n20");
+            TrialDataChekerTests.LoadTrial("50\n20\n20");
         }
 
         public void Dispose()
         {
             server.Stop();
-            SetTrial("50\n20\n20");
+            TrialDataChekerTests.LoadTrial("50\n20\n20");
             Directory.Delete(root, true);
-        }
-
-        private static void SetTrial(string allowances)
-        {
-            Directory.CreateDirectory(Environment.CurrentDirectory + "\\Data");
-            File.WriteAllText(Environment.CurrentDirectory + "\\Data\\trial.txt", allowances);
-            TrialDataCheker.Instance.Load();
         }
 
         // Files under the group's folder, then the service as the program makes it.
@@ -50,10 +39,7 @@ namespace UI.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, "is " + file);
             }
-            var service = Validations.Instance.GroupServiceIsNullOrChanged(null,
-                new RecentDataContext { TargetGroupUrl = server.Url + "g/grp", TimeOptions = new TimeOptions { RequestDelay = 0 } });
-            Assert.True(service.Auth(TimeZoneConverter.Instance.GetLocalTimeZone(), "me@x.org", "secret"));
-            return service;
+            return GroupIOServiceTests.Service(server);
         }
 
         private static void Run(RelayCommand upload, Func<bool> done)
@@ -108,7 +94,7 @@ namespace UI.Tests
         [Fact]
         public void OnceTrialAllowanceIsUsedUpTheRestAreNotSent()
         {
-            SetTrial("50\n1\n1");
+            TrialDataChekerTests.LoadTrial("50\n1\n1");
             var service = Setup("a.jpg", "b.jpg");
             var files = new SelectFilesViewModel("grp", service);
             var photos = new UploadPhotosViewModel("grp", service);
