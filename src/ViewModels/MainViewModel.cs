@@ -136,8 +136,7 @@ namespace BrileBex.UI.ViewModels
 
         public MainViewModel()
         {
-            Guid myuuid = Guid.NewGuid();
-            Console.WriteLine(myuuid);
+            Console.WriteLine(Guid.NewGuid());
             Pagination = new Pagination();
             LoadApplication();
         }
@@ -252,8 +251,7 @@ namespace BrileBex.UI.ViewModels
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    SelectFilesDialog сс = new SelectFilesDialog(groupName, groupService);
-                    return сс.ShowDialog();
+                    return new SelectFilesDialog(groupName, groupService).ShowDialog();
                 });
 
                 RunState = RunApplicationState.Stopped;
@@ -293,8 +291,7 @@ namespace BrileBex.UI.ViewModels
                  
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    BrileBex.UI.Views.Dialogs.UploadPhotosDialog up = new BrileBex.UI.Views.Dialogs.UploadPhotosDialog(groupName, groupService);
-                    return up.ShowDialog();
+                    return new UploadPhotosDialog(groupName, groupService).ShowDialog();
                 });
 
                 RunState = RunApplicationState.Stopped;
@@ -312,7 +309,7 @@ namespace BrileBex.UI.ViewModels
             TrialDataCheker.Instance.LimitStateHandler = ShowLimitMessagesAndSetCapabilitiesVisibility;
             // IsLoading is true only for an unlicensed copy whose limits are used up, so it is
             // used to lock the UI, not only as a loading flag.
-            IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded; ;
+            IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded;
             string trialMarker = Singleton<License>.Instance.LicenseType == LicenseTypeEnum.Trial ? "[TRIAL]" : string.Empty;
             WindowTitle = "SOLVIVIA-2-GIO v." + FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion + " " + trialMarker;
 
@@ -339,7 +336,7 @@ namespace BrileBex.UI.ViewModels
                     if (lc.IsValid())
                     {
                         TrialDataCheker.Instance.Load();
-                        IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded; ;
+                        IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded;
                         string trialMarker = Singleton<License>.Instance.LicenseType == LicenseTypeEnum.Trial ? "[TRIAL]" : string.Empty;
                         WindowTitle = "SOLVIVIA-2-GIO v." + FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion + " " + trialMarker;
                     }
@@ -391,13 +388,11 @@ namespace BrileBex.UI.ViewModels
                 // Deletion works in batches: it fetches the current draft ids, deletes them, and
                 // loops until the group's message count reaches zero or the run is stopped or
                 // paused.
-                var ids = new List<string>();
-                var messagesTotalCount = groupService.GetTotalMessagesCount();
-                var tempCount = messagesTotalCount;
+                var tempCount = groupService.GetTotalMessagesCount();
 
                 while (RunState == RunApplicationState.Running && tempCount > 0)
                 {
-                    ids = groupService.MessageDraftIds();
+                    var ids = groupService.MessageDraftIds();
                     foreach (var id in ids)
                     {
                         groupService.DeleteMessageByDraftId(id);
@@ -461,8 +456,6 @@ namespace BrileBex.UI.ViewModels
                     SetCurrentMessageStateToInProcess(i);
 
                     int topicId = Pagination.SelectedGroup.Messages[i].TopicId;
-                    // This is the message's position within its topic. It is not used below.
-                    int numberPostMessage = Pagination.SelectedGroup.Messages.Where(t => t.TopicId == topicId).ToList().IndexOf(Pagination.SelectedGroup.Messages[i]);
 
                     PreparetionDataMessage(Pagination.SelectedGroup.Messages[i], out string subject, out string date, out string body, out int numberMessage, out string person, out var attachments, currentEncoding);
                     string lastSubject = GetPrevSubject(topicId, numberMessage);
@@ -617,7 +610,7 @@ namespace BrileBex.UI.ViewModels
                 
                 if (TrialDataCheker.Instance.IsLimitsExceeded)
                 {
-                    IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded; ;
+                    IsLoading = !TrialDataCheker.Instance.IsLicensed && TrialDataCheker.Instance.IsLimitsExceeded;
                     Logger.Instance.WriteLine("Trial has expired.");
                     return true;
                 }
@@ -664,7 +657,6 @@ namespace BrileBex.UI.ViewModels
                     {
                         if (RunState == RunApplicationState.Stopped)
                         {
-                            RunState = RunApplicationState.Stopped;
                             return;
                         }
 
@@ -691,12 +683,12 @@ namespace BrileBex.UI.ViewModels
 
         private int GetFirstIndexOfInProcessMessage()
         {
-            return Pagination.SelectedGroup.Messages.IndexOf(Pagination.SelectedGroup.Messages.FirstOrDefault(t => t.State == TopicProccessState.InProcess)); ;
+            return Pagination.SelectedGroup.Messages.IndexOf(Pagination.SelectedGroup.Messages.FirstOrDefault(t => t.State == TopicProccessState.InProcess));
         }
 
         private int GetFirstIndexOfNotStartedMessage()
         {
-            return Pagination.SelectedGroup.Messages.IndexOf(Pagination.SelectedGroup.Messages.FirstOrDefault(t => t.State == TopicProccessState.NotStarted)); ;
+            return Pagination.SelectedGroup.Messages.IndexOf(Pagination.SelectedGroup.Messages.FirstOrDefault(t => t.State == TopicProccessState.NotStarted));
         }
 
         private bool MessagesNotStartedIsNotExist()
@@ -917,8 +909,7 @@ namespace BrileBex.UI.ViewModels
 
         private void GetUniqueCodeDialog()
         {
-            var uridialog = new UniqueCodeDialog();
-            uridialog.Show();
+            new UniqueCodeDialog().Show();
         }
 
         /// <summary>
