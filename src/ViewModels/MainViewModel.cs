@@ -103,7 +103,7 @@ namespace BrileBex.UI.ViewModels
             }
         }
 
-        public RelayCommand StartCommand => startCommand ?? (startCommand = new RelayCommand(obj => PrepearStartPosting()));
+        public RelayCommand StartCommand => startCommand ?? (startCommand = new RelayCommand(obj => PrepareStartPosting()));
         public RelayCommand StopCommand => stopCommand ?? (stopCommand = new RelayCommand(obj => SetStopState()));
         public RelayCommand PauseCommand => pauseCommand ?? (pauseCommand = new RelayCommand(obj => SetPauseState()));
         public RelayCommand SelectDbPathCommand => selectDbPathCommand ?? (selectDbPathCommand = new RelayCommand(obj => DatabaseManager.Instance.GetDatabaseSelectDialog()));
@@ -145,7 +145,7 @@ namespace BrileBex.UI.ViewModels
         /// A second press while paused only resumes the run. The posting thread is already waiting
         /// in Pause and continues by itself.
         /// </summary>
-        private async void PrepearStartPosting()
+        private async void PrepareStartPosting()
         {
             await Task.Run(() =>
             {
@@ -388,9 +388,9 @@ namespace BrileBex.UI.ViewModels
                 // Deletion works in batches: it fetches the current draft ids, deletes them, and
                 // loops until the group's message count reaches zero or the run is stopped or
                 // paused.
-                var tempCount = groupService.GetTotalMessagesCount();
+                var remainingCount = groupService.GetTotalMessagesCount();
 
-                while (RunState == RunApplicationState.Running && tempCount > 0)
+                while (RunState == RunApplicationState.Running && remainingCount > 0)
                 {
                     var ids = groupService.MessageDraftIds();
                     foreach (var id in ids)
@@ -406,10 +406,10 @@ namespace BrileBex.UI.ViewModels
                         // when it actually dropped. A delete that leaves the count unchanged is
                         // not reported.
                         var currentCount = groupService.GetTotalMessagesCount();
-                        if (currentCount < tempCount)
+                        if (currentCount < remainingCount)
                         {
                             Logger.Instance.WriteLine($"Message {id} is deleted! ({currentCount} messages remaining)");
-                            tempCount = currentCount;
+                            remainingCount = currentCount;
                         }
                         Thread.Sleep(RecentData.TimeOptions.MessageDelay.GetDelay());
                     }
@@ -433,8 +433,8 @@ namespace BrileBex.UI.ViewModels
             int run = ++postingRun;
             isRandomDelayEnable = false;
             new Thread(() => CustomTimer(run)).Start();
-            int numberOfMessageComleted = 0;
-            int numberOfTopicsComleted = 0;
+            int numberOfMessagesCompleted = 0;
+            int numberOfTopicsCompleted = 0;
             Encoding currentEncoding = null;
 
             // The loop goes on while any message is InProcess or NotStarted. InProcess messages
@@ -443,9 +443,9 @@ namespace BrileBex.UI.ViewModels
             {
                 // The for loop below walks from this index to the end of the list and passes over
                 // messages already Finished. The outer loop only repeats after a full pass.
-                int firstInProcessMessageIndex = MessagesInProcessIsNotExist ? GetFirstIndexOfNotStartedMessage() : GetFirstIndexOfInProcessMessage();
+                int firstUnfinishedMessageIndex = MessagesInProcessIsNotExist ? GetFirstIndexOfNotStartedMessage() : GetFirstIndexOfInProcessMessage();
 
-                for (int i = firstInProcessMessageIndex; i < Pagination.SelectedGroup.Messages.Count; i++)
+                for (int i = firstUnfinishedMessageIndex; i < Pagination.SelectedGroup.Messages.Count; i++)
                 {
                     if (Pagination.SelectedGroup.Messages[i].State == TopicProccessState.Finished) continue;
 
@@ -457,7 +457,7 @@ namespace BrileBex.UI.ViewModels
 
                     int topicId = Pagination.SelectedGroup.Messages[i].TopicId;
 
-                    PreparetionDataMessage(Pagination.SelectedGroup.Messages[i], out string subject, out string date, out string body, out int numberMessage, out string person, out var attachments, currentEncoding);
+                    PrepareMessageData(Pagination.SelectedGroup.Messages[i], out string subject, out string date, out string body, out int numberMessage, out string person, out var attachments, currentEncoding);
                     string lastSubject = GetPrevSubject(topicId, numberMessage);
 
                     UtfDebugConverter.Instance.ConverterText(ref body);
@@ -473,10 +473,10 @@ namespace BrileBex.UI.ViewModels
                         {
                             if (numAttempt > 0)
                             {
-                                int delayMinutes = GetFact(numAttempt) * 1000 * 60;
+                                int delay = Square(numAttempt) * 1000 * 60;
                                 Logger.Instance.WriteLine($"Message#{numberMessage} failed to post to groups.io!");
                                 Logger.Instance.WriteLine("A pause before the next attempt...");
-                                Thread.Sleep(delayMinutes);
+                                Thread.Sleep(delay);
                                 if (run != postingRun) return;
                             }
 
@@ -529,8 +529,8 @@ namespace BrileBex.UI.ViewModels
 
                     // The trial and topic checks run before the message count and end time checks.
                     // Any one of them returning true stops the run with this message already Finished.
-                    if (FinishByTopicConditions(topicId, ref numberOfTopicsComleted) ||
-                        FinishPostingByMessageConditions(ref numberOfMessageComleted) ||
+                    if (FinishByTopicConditions(topicId, ref numberOfTopicsCompleted) ||
+                        FinishPostingByMessageConditions(ref numberOfMessagesCompleted) ||
                         FinishByTimeCondition() ||
                         RunStateIsStopped())
                     {
@@ -557,11 +557,11 @@ namespace BrileBex.UI.ViewModels
         }
 
         /// <summary>
-        /// Despite the name this adds number to itself number times, so it returns number squared.
+        /// Adds number to itself number times, which gives number squared.
         /// The retry loop calls it only with 1, which gives 1, so the wait before the second
         /// attempt is 1 * 1000 * 60 = 60000 ms, one minute.
         /// </summary>
-        private static int GetFact(int number)
+        private static int Square(int number)
         {
             int result = 0;
             for (int i = 0; i < number; i++)
@@ -583,11 +583,11 @@ namespace BrileBex.UI.ViewModels
         /// The counter goes up before the check, so posting stops once NumberOfMessages messages
         /// have been posted.
         /// </summary>
-        private bool FinishPostingByMessageConditions(ref int numberOfMessageComleted)
+        private bool FinishPostingByMessageConditions(ref int numberOfMessagesCompleted)
         {
             if (RecentData.TimeOptions.IsNumberOfMessages)
             {
-                if (RecentData.TimeOptions.NumberOfMessages <= ++numberOfMessageComleted)
+                if (RecentData.TimeOptions.NumberOfMessages <= ++numberOfMessagesCompleted)
                 {
                     Logger.Instance.WriteLine("The set number of messages for posting is over");
                     return true;
@@ -600,7 +600,7 @@ namespace BrileBex.UI.ViewModels
         /// Applies only when unlicensed, and only once every message in this topic is Finished.
         /// Each completed topic then uses one trial topic and counts toward NumberOfTopics.
         /// </summary>
-        private bool FinishByTopicConditions(int topicId, ref int numberOfTopicsComleted)
+        private bool FinishByTopicConditions(int topicId, ref int numberOfTopicsCompleted)
         {
             if (!TrialDataCheker.Instance.IsLicensed && Pagination.SelectedGroup.Messages.Where(t => t.TopicId == topicId).Count()
                 == Pagination.SelectedGroup.Messages.Where(t => t.TopicId == topicId).Where(t => t.State == TopicProccessState.Finished).Count())
@@ -617,7 +617,7 @@ namespace BrileBex.UI.ViewModels
 
                 if (RecentData.TimeOptions.IsNumberOfTopics)
                 {
-                    if (RecentData.TimeOptions.NumberOfTopics <= ++numberOfTopicsComleted)
+                    if (RecentData.TimeOptions.NumberOfTopics <= ++numberOfTopicsCompleted)
                     {
                         Logger.Instance.WriteLine("The set number of topics for posting is over");
                         return true;
@@ -700,7 +700,7 @@ namespace BrileBex.UI.ViewModels
 
         /// <summary>
         /// Runs only after CustomTimer has set the flag. TimeDelay.Min is read as a base in minutes
-        /// and TimeDelay.Max as a percentage spread around it. Example: Min 10 and Max 20 give lol
+        /// and TimeDelay.Max as a percentage spread around it. Example: Min 10 and Max 20 give spread
         /// = 2, so the pause is drawn from 8 to 12 minutes.
         /// </summary>
         private void RandomPause(int run)
@@ -708,9 +708,9 @@ namespace BrileBex.UI.ViewModels
             if (isRandomDelayEnable)
             {
                 var min = RecentData.TimeOptions.TimeDelay.Min;
-                var lol = RecentData.TimeOptions.TimeDelay.Min * (RecentData.TimeOptions.TimeDelay.Max / 100d);
-                double msMin = (min - lol) * 60 * 1000;
-                double msMax = (min + Math.Abs(lol)) * 60 * 1000;
+                var spread = RecentData.TimeOptions.TimeDelay.Min * (RecentData.TimeOptions.TimeDelay.Max / 100d);
+                double msMin = (min - spread) * 60 * 1000;
+                double msMax = (min + Math.Abs(spread)) * 60 * 1000;
                 int result = new Random().Next((int)msMin, (int)msMax);
                 Logger.Instance.WriteLine($"Pause is started in {Math.Round(result / 60d / 1000d, 2)} minutes!");
                 Thread.Sleep(result);
@@ -722,21 +722,21 @@ namespace BrileBex.UI.ViewModels
             }
         }
 
-        private void PreparetionDataMessage(GroupMessage groupMessage, out string subject, out string date, out string body, out int numberMessage, out string person, out List<string> attachments, Encoding currentEncoding)
+        private void PrepareMessageData(GroupMessage groupMessage, out string subject, out string date, out string body, out int numberMessage, out string person, out List<string> attachments, Encoding currentEncoding)
         {
             // The encoding is taken from the caller when given. Otherwise it is detected from this
             // message's raw content bytes.
-            currentEncoding = SetEncoding(groupMessage, currentEncoding);
+            currentEncoding = GetEncoding(groupMessage, currentEncoding);
             subject = groupMessage.Subject;
             // The date is sent as day/month/year text with a 24-hour time, the month and hour not padded.
             date = groupMessage.Date.ToString("dd/M/yyyy H:mm:ss");
             body = DatabaseManager.Instance.dbService.GetContentByMesssage(groupMessage, currentEncoding);
             numberMessage = groupMessage.Number;
             person = DatabaseManager.Instance.dbService.GetPersonByMessage(groupMessage.PersonId).Name;
-            attachments = PreparetionAttachmentsData(groupMessage);
+            attachments = PrepareAttachmentsData(groupMessage);
         }
 
-        private List<string> PreparetionAttachmentsData(GroupMessage groupMessage)
+        private List<string> PrepareAttachmentsData(GroupMessage groupMessage)
         {
             return RecentData.IsEnanledAttachments ? GetAttachmentsfromDatabase(groupMessage) : new List<string>();
         }
@@ -746,13 +746,13 @@ namespace BrileBex.UI.ViewModels
             var attachmentsFromDatabase = DatabaseManager.Instance.dbService.GetAttachmentsByMessage(groupMessage.Id);
             for (int j = 0; j < attachmentsFromDatabase.Count; j++)
             {
-                GetFixedFilePath(attachmentsFromDatabase, j, out string localPath, out string finisPath);
+                GetFixedFilePath(attachmentsFromDatabase, j, out string localPath, out string fixedPath);
 
                 //Костыль для локальных путей к аттачу
-                if (File.Exists(finisPath) && finisPath != localPath)
+                if (File.Exists(fixedPath) && fixedPath != localPath)
                 {
-                    Logger.Instance.WriteLine("Path for Attachment \"" + localPath + "\" changed to \"" + finisPath + "\"");
-                    attachmentsFromDatabase[j].FileName = finisPath;
+                    Logger.Instance.WriteLine("Path for Attachment \"" + localPath + "\" changed to \"" + fixedPath + "\"");
+                    attachmentsFromDatabase[j].FileName = fixedPath;
                 }
 
                 if (File.Exists(localPath))
@@ -765,34 +765,34 @@ namespace BrileBex.UI.ViewModels
 
         /// <summary>
         /// Builds two candidate local paths under the Attachments folder for this group. localPath
-        /// keeps the stored file name. finisPath strips copy suffixes such as "(1)" and "-2" before
+        /// keeps the stored file name. fixedPath strips copy suffixes such as "(1)" and "-2" before
         /// the extension. Example: "photo(1)-2.jpg" becomes "photo.jpg".
         /// </summary>
-        private void GetFixedFilePath(List<Attachment> attachmentsFromDatabase, int j, out string localPath, out string finisPath)
+        private void GetFixedFilePath(List<Attachment> attachmentsFromDatabase, int j, out string localPath, out string fixedPath)
         {
             string fileName = new FileInfo(attachmentsFromDatabase[j].FileName).Name;
             localPath = DefaultFolders.Instance.Attachments + "\\" + Pagination.SelectedGroup.Name + "\\" + fileName;
-            var indexExtension = new FileInfo(localPath).Extension;
+            var localExtension = new FileInfo(localPath).Extension;
             // The extension is put into the pattern as it is, so its dot matches any character.
             // Only a "-digits" run directly before the extension is removed.
-            Regex indefexer = new Regex(@"\-\d+" + indexExtension);
-            Regex regSimbols = new Regex(@"\(\d+\)");
-            var wordToRemove = fileName;
-            foreach (Match item in regSimbols.Matches(wordToRemove))
+            Regex dashedIndex = new Regex(@"\-\d+" + localExtension);
+            Regex bracketedIndex = new Regex(@"\(\d+\)");
+            var fixedFileName = fileName;
+            foreach (Match item in bracketedIndex.Matches(fixedFileName))
             {
-                wordToRemove = wordToRemove.Replace(item.Value, String.Empty);
+                fixedFileName = fixedFileName.Replace(item.Value, String.Empty);
             }
 
-            foreach (Match item in indefexer.Matches(wordToRemove))
+            foreach (Match item in dashedIndex.Matches(fixedFileName))
             {
-                wordToRemove = wordToRemove.Replace(item.Value, String.Empty);
+                fixedFileName = fixedFileName.Replace(item.Value, String.Empty);
             }
-            finisPath = localPath.Replace(fileName, wordToRemove);
-            var extension = new FileInfo(finisPath).Extension;
+            fixedPath = localPath.Replace(fileName, fixedFileName);
+            var extension = new FileInfo(fixedPath).Extension;
             // The "-digits" pattern also removes the extension, so it is added back when the
             // stripped name no longer ends with it.
-            if (indexExtension != extension)
-                finisPath = finisPath + indexExtension;
+            if (localExtension != extension)
+                fixedPath = fixedPath + localExtension;
         }
 
         /// <summary>
@@ -904,7 +904,7 @@ namespace BrileBex.UI.ViewModels
             new AttachmentCheckDialog(pagination).ShowDialog();
         }
 
-        private Encoding SetEncoding(GroupMessage groupMessage, Encoding currentEncoding) =>
+        private Encoding GetEncoding(GroupMessage groupMessage, Encoding currentEncoding) =>
             currentEncoding ?? Helper.Instance.GetEncodingByBytes(DatabaseManager.Instance.dbService.GetBytesContenttByMesssage(groupMessage));
 
         private void GetUniqueCodeDialog()
