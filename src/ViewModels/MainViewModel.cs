@@ -730,7 +730,7 @@ namespace BrileBex.UI.ViewModels
             subject = groupMessage.Subject;
             // The date is sent as day/month/year text with a 24-hour time, the month and hour not padded.
             date = groupMessage.Date.ToString("dd/M/yyyy H:mm:ss");
-            body = DatabaseManager.Instance.dbService.GetContentByMesssage(groupMessage, currentEncoding);
+            body = DatabaseManager.Instance.dbService.GetContentByMessage(groupMessage, currentEncoding);
             numberMessage = groupMessage.Number;
             person = DatabaseManager.Instance.dbService.GetPersonByMessage(groupMessage.PersonId).Name;
             attachments = PrepareAttachmentsData(groupMessage);
@@ -905,7 +905,7 @@ namespace BrileBex.UI.ViewModels
         }
 
         private Encoding GetEncoding(GroupMessage groupMessage, Encoding currentEncoding) =>
-            currentEncoding ?? Helper.Instance.GetEncodingByBytes(DatabaseManager.Instance.dbService.GetBytesContenttByMesssage(groupMessage));
+            currentEncoding ?? Helper.Instance.GetEncodingByBytes(DatabaseManager.Instance.dbService.GetBytesContentByMessage(groupMessage));
 
         private void GetUniqueCodeDialog()
         {

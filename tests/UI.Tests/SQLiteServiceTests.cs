@@ -57,8 +57,8 @@ namespace UI.Tests
             Assert.Equal(new[] { "Hello", "Other", "Re: Hello" }, messages.Select(t => t.Subject));
             Assert.Equal(date, messages[0].Date);
             Assert.All(messages, t => Assert.Equal(TopicProccessState.NotStarted, t.State));
-            Assert.Equal(body, service.GetBytesContenttByMesssage(messages[0]));
-            Assert.Equal("Café – 10 €", service.GetContentByMesssage(messages[0], cp1252));
+            Assert.Equal(body, service.GetBytesContentByMessage(messages[0]));
+            Assert.Equal("Café – 10 €", service.GetContentByMessage(messages[0], cp1252));
             Assert.Equal("Bob", service.GetPersonByMessage(messages[2].PersonId).Name);
             Assert.Equal("photo.jpg", Assert.Single(service.GetAttachmentsByMessage(messages[0].Id)).FileName);
             Assert.Empty(service.GetAttachmentsByMessage(messages[1].Id));

@@ -42,10 +42,10 @@ namespace BrileBex.Infrastructure.Servicies
                     State = TopicProccessState.NotStarted
                 });
 
-        public string GetContentByMesssage(GroupMessage groupMessage, Encoding encoding) =>
-            encoding.GetString(GetBytesContenttByMesssage(groupMessage));
+        public string GetContentByMessage(GroupMessage groupMessage, Encoding encoding) =>
+            encoding.GetString(GetBytesContentByMessage(groupMessage));
 
-        public byte[] GetBytesContenttByMesssage(GroupMessage groupMessage) =>
+        public byte[] GetBytesContentByMessage(GroupMessage groupMessage) =>
             Read("SELECT Content FROM Messages WHERE Id = @id", groupMessage.Id,
                 r => r.IsDBNull(0) ? null : (byte[])r.GetValue(0)).FirstOrDefault() ?? new byte[0];
 
