@@ -115,13 +115,13 @@ namespace BrileBex.UI.Models
         /// </summary>
         private async Task<bool> TryToLoad(string selectedPathDatabase)
         {
-            var result = await Task.Run(async () => {
+            return await Task.Run(async () => {
                 try
                 {
                     string connectionString = $"Data Source={selectedPathDatabase};Version=3;";
                     var testDbService = new SQLiteService(connectionString);
 
-                    var groups = await testDbService.GetDiscussionGroups();
+                    await testDbService.GetDiscussionGroups();
 
                     return true;
                 }
@@ -131,9 +131,6 @@ namespace BrileBex.UI.Models
                     return false;
                 }
             });
-
-            return result;
-
         }
 
         /// <summary>
@@ -162,14 +159,14 @@ namespace BrileBex.UI.Models
         /// Each imported group is added to the recent list and mapped by name to the database it
         /// came from. The last one becomes the selected group, which fills page 1.
         /// </summary>
-        private void LoadDatabaseFinished(List<DiscussionGroup> discussionGroup)
+        private void LoadDatabaseFinished(List<DiscussionGroup> discussionGroups)
         {
-            discussionGroup.ForEach(t => RecentData.Groups.Add(t));
-            discussionGroup.ForEach(t => RecentData.GroupDatabase.Add(t.Name, currentPathDatabase));
+            discussionGroups.ForEach(t => RecentData.Groups.Add(t));
+            discussionGroups.ForEach(t => RecentData.GroupDatabase.Add(t.Name, currentPathDatabase));
 
-            if (discussionGroup.Count > 0)
+            if (discussionGroups.Count > 0)
             {
-                Pagination.SelectedGroup = discussionGroup.LastOrDefault();
+                Pagination.SelectedGroup = discussionGroups.LastOrDefault();
             }
 
             Logger.Instance.WriteLine($"Database {new FileInfo(currentPathDatabase).Name} is loaded!");
@@ -208,9 +205,9 @@ namespace BrileBex.UI.Models
             {
                 SelectGroupDbDialog selectGroupDialog = new SelectGroupDbDialog(listGroups, RecentData.GroupDatabase.Select(t => t.Key).ToList());
 
-                var resutd = selectGroupDialog.ShowDialog();
+                var result = selectGroupDialog.ShowDialog();
 
-                if (resutd == true)
+                if (result == true)
                 {
                     if (selectGroupDialog.DataContext != null)
                     {
@@ -500,16 +497,16 @@ namespace BrileBex.UI.Models
         {
             try
             {
-                int pagenumverTemp = i / 20;
+                int pageIndex = i / 20;
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    if (pagenumverTemp < TotalPages)
+                    if (pageIndex < TotalPages)
                     {
-                        if (PageNumber < pagenumverTemp + 1)
+                        if (PageNumber < pageIndex + 1)
                         {
                             Messages.Clear();
-                            SelectedGroup.Messages.Skip(20 * pagenumverTemp).Take(20).ToList().ForEach(item => Messages.Add(item));
-                            PageNumber = pagenumverTemp + 1;
+                            SelectedGroup.Messages.Skip(20 * pageIndex).Take(20).ToList().ForEach(item => Messages.Add(item));
+                            PageNumber = pageIndex + 1;
                         }
                     }
                 });
