@@ -24,7 +24,7 @@ namespace BrileBex.UI.ViewModels
         public ObservableCollection<PathNode> PathNodes { get; set; } = new ObservableCollection<PathNode>();
         public ObservableCollection<string> SkipFiles { get; set; } = new ObservableCollection<string>();
 
-        private string discussionGroup;
+        private string groupName;
         private GroupIOService groupService;
 
         #region Commands
@@ -175,12 +175,12 @@ namespace BrileBex.UI.ViewModels
         /// The tree is read synchronously here. DirectoryInfo.GetFiles throws if the group's folder
         /// does not exist.
         /// </summary>
-        public SelectFilesViewModel(string discussionGroup, GroupIOService groupService)
+        public SelectFilesViewModel(string groupName, GroupIOService groupService)
         {
-            this.discussionGroup = discussionGroup;
+            this.groupName = groupName;
             this.groupService = groupService;
 
-            string folder = DefaultFolders.Instance.Files + "\\" + discussionGroup;
+            string folder = DefaultFolders.Instance.Files + "\\" + groupName;
 
             GetFilesFolders(folder, PathNodes);
         }
@@ -228,7 +228,7 @@ namespace BrileBex.UI.ViewModels
                     // The tree was read from DefaultFolders.Instance.Files, so that prefix comes off.
                     // For example, "...\Files\grp\docs\a.pdf" becomes "docs\a.pdf", then
                     // "docs/a.pdf", then "docs"; a file at the top, "a.pdf", gets the empty path.
-                    string relativePath = pathNode.Path.Replace(Models.DefaultFolders.Instance.Files + "\\" + discussionGroup + "\\", string.Empty);
+                    string relativePath = pathNode.Path.Replace(DefaultFolders.Instance.Files + "\\" + groupName + "\\", string.Empty);
                     while (relativePath.Contains("\\")) relativePath = relativePath.Replace("\\", "/");
                     relativePath = relativePath == pathNode.Name ? string.Empty : relativePath.Replace("/" + pathNode.Name, string.Empty);
 
@@ -244,7 +244,7 @@ namespace BrileBex.UI.ViewModels
                 // target. Children of an unticked folder are never visited.
                 if(pathNode.IsUpload && pathNode.IsFolder)
                 {
-                    string relativePath = pathNode.Path.Replace(Models.DefaultFolders.Instance.Files + "\\" + discussionGroup + "\\", string.Empty);
+                    string relativePath = pathNode.Path.Replace(DefaultFolders.Instance.Files + "\\" + groupName + "\\", string.Empty);
                     while (relativePath.Contains("\\")) relativePath = relativePath.Replace("\\", "/");
                     relativePath = relativePath == pathNode.Name ? string.Empty : relativePath.Replace("/" + pathNode.Name, string.Empty);
 

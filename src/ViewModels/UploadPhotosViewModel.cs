@@ -24,7 +24,7 @@ namespace BrileBex.UI.ViewModels
         public ObservableCollection<PathNode> PathNodes { get; set; } = new ObservableCollection<PathNode>();
         public ObservableCollection<string> SkipFiles { get; set; } = new ObservableCollection<string>();
 
-        private string discussionGroup;
+        private string groupName;
         private GroupIOService groupService;
 
         #region Commands
@@ -144,7 +144,7 @@ namespace BrileBex.UI.ViewModels
                 // An album named after the group is created only if a top-level photo is ticked.
                 // Photos in subfolders go to the albums made for those folders.
                 if (PathNodes.Where(t => !t.IsFolder).Where(t => t.IsUpload).Count() > 0)
-                    groupService.CreateAlbum(discussionGroup);
+                    groupService.CreateAlbum(groupName);
 
                 Upload(PathNodes);
 
@@ -163,12 +163,12 @@ namespace BrileBex.UI.ViewModels
         /// <summary>
         /// Read synchronously. GetFiles throws if the group's photo folder is missing.
         /// </summary>
-        public UploadPhotosViewModel(string discussionGroup, GroupIOService groupService)
+        public UploadPhotosViewModel(string groupName, GroupIOService groupService)
         {
-            this.discussionGroup = discussionGroup;
+            this.groupName = groupName;
             this.groupService = groupService;
 
-            string folder = DefaultFolders.Instance.Photos + "\\" + discussionGroup;
+            string folder = DefaultFolders.Instance.Photos + "\\" + groupName;
 
             GetPhotoFolders(folder, PathNodes);
         }
