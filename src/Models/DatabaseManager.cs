@@ -76,7 +76,7 @@ namespace BrileBex.UI.Models
             DialogResult resultDialog = DialogResult.OK;
             var resultOpen = false;
 
-            System.Windows.Forms.OpenFileDialog db3FileDialog = new System.Windows.Forms.OpenFileDialog();
+            System.Windows.Forms.OpenFileDialog db3FileDialog;
             do
             {
 
